@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using Alchemy.Helpers;
-using Alchemy.Silverlight.Hardware.Neurosky.Thinkgear;
+using Alchemy.Hardware.Neurosky.ThinkGear;
 using PersistenceLayer;
 using System.Threading;
 using System.Windows.Messaging;

@@ -5,7 +5,7 @@ using System.Windows.Input;
 using System.Windows.Media.Animation;
 using BrainYogaJournal.Localization;
 using Alchemy.Hardware;
-using Alchemy.Hardware.Neurosky.Thinkgear;
+using Alchemy.Hardware.Neurosky.ThinkGear;
 
 namespace BrainYogaJournal
 {

@@ -91,6 +91,7 @@ namespace BrainYogaJournal
             var uri = new Uri("/BrainYogaJournal;component/Images/SplashScreen/Splash_en_US.png", UriKind.Relative);
             ib.ImageSource = new System.Windows.Media.Imaging.BitmapImage(uri);
             ib.Stretch = System.Windows.Media.Stretch.UniformToFill;
+            this.LayoutRoot.Background = ib;
         }
 
     }

@@ -12,10 +12,8 @@ using System.Windows.Media.Animation;
 using PersistenceLayer;
 using BrainYogaJournal;
 using Alchemy.Helpers;
-using Alchemy.UISupport;
 using Alchemy.Hardware.Neurosky.ThinkGear;
 using BrainYogaJournal.Helpers;
-using Alchemy.Windows.Notifications;
 using BrainYogaJournal.Localization;
 
 
@@ -174,9 +172,9 @@ namespace BrainYogaJournal
                 checkingforUpdates = true;
                 // Removing the handler before adding it keeps a single subscription, so a repeated
                 // Loaded does not raise the completion handler twice.
-                App.Current.CheckAndDownloadUpdateCompleted -= new CheckAndDownloadUpdateCompletedEventHandler(Current_CheckAndDownloadUpdateCompleted);
-                App.Current.CheckAndDownloadUpdateCompleted += new CheckAndDownloadUpdateCompletedEventHandler(Current_CheckAndDownloadUpdateCompleted);
-                App.Current.CheckAndDownloadUpdateAsync();
+                BrainYogaJournalApplication.Current.CheckAndDownloadUpdateCompleted -= new CheckAndDownloadUpdateCompletedEventHandler(Current_CheckAndDownloadUpdateCompleted);
+                BrainYogaJournalApplication.Current.CheckAndDownloadUpdateCompleted += new CheckAndDownloadUpdateCompletedEventHandler(Current_CheckAndDownloadUpdateCompleted);
+                BrainYogaJournalApplication.Current.CheckAndDownloadUpdateAsync();
             }
         }
 
@@ -691,9 +689,9 @@ namespace BrainYogaJournal
         private void checkingForUpdates_Loaded(object sender, RoutedEventArgs e)
         {
             // Same remove-then-add pattern, so one check shows one result box.
-            App.Current.CheckAndDownloadUpdateCompleted -= new CheckAndDownloadUpdateCompletedEventHandler(BrainYogaJournalApplication_CheckAndDownloadUpdateCompleted);
-            App.Current.CheckAndDownloadUpdateCompleted += new CheckAndDownloadUpdateCompletedEventHandler(BrainYogaJournalApplication_CheckAndDownloadUpdateCompleted);
-            App.Current.CheckAndDownloadUpdateAsync(); 
+            BrainYogaJournalApplication.Current.CheckAndDownloadUpdateCompleted -= new CheckAndDownloadUpdateCompletedEventHandler(BrainYogaJournalApplication_CheckAndDownloadUpdateCompleted);
+            BrainYogaJournalApplication.Current.CheckAndDownloadUpdateCompleted += new CheckAndDownloadUpdateCompletedEventHandler(BrainYogaJournalApplication_CheckAndDownloadUpdateCompleted);
+            BrainYogaJournalApplication.Current.CheckAndDownloadUpdateAsync(); 
         }
 
         

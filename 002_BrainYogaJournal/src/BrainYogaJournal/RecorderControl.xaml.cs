@@ -33,7 +33,7 @@ namespace BrainYogaJournal
         /// Taken from the application resources under the key "Persistance"; the constructor that
         /// takes a Persistence replaces it.
         /// </summary>
-        public Persistence p = ((PersistenceLayer.Persistence)App.Current.Resources["Persistance"] as Persistence);
+        public Persistence p = ((PersistenceLayer.Persistence)BrainYogaJournalApplication.Current.Resources["Persistance"] as Persistence);
         private StackPanel sp = new StackPanel();
         private Axis YAxis;
         private Axis XAxis;
@@ -185,11 +185,11 @@ namespace BrainYogaJournal
             this.MyChart.Titles.Clear();
 
             MyChart.BorderThickness = new Thickness(3.0, 0.0, 3.0, 3.0);
-            MyChart.BorderBrush = (Brush)App.Current.Resources["DefaultBorderColorBrush"];
+            MyChart.BorderBrush = (Brush)BrainYogaJournalApplication.Current.Resources["DefaultBorderColorBrush"];
             MyChart.ScrollingEnabled = false;
 
             Visifire.Charts.Title mytitle = new Visifire.Charts.Title();
-            mytitle.FontColor = (System.Windows.Media.Brush)(System.Windows.Media.Brush)App.Current.Resources["CalendarForegroundBrush"];
+            mytitle.FontColor = (System.Windows.Media.Brush)(System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["CalendarForegroundBrush"];
             mytitle.Text = AppStrings.RecordingChartTitle;
             this.MyChart.Titles.Add(mytitle);
 
@@ -197,22 +197,22 @@ namespace BrainYogaJournal
             YAxis.AxisMinimum = 0;
             YAxis.AxisMaximum = 100;
             YAxis.Interval = 10;
-            YAxis.LineColor = (Brush)App.Current.Resources["DefaultBorderColorBrush"];
+            YAxis.LineColor = (Brush)BrainYogaJournalApplication.Current.Resources["DefaultBorderColorBrush"];
             YAxis.Title = AppStrings.RecorderYAxisLabel;
-            YAxis.TitleFontColor = (System.Windows.Media.Brush)App.Current.Resources["DefaultForegroundColorBrush"];
+            YAxis.TitleFontColor = (System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["DefaultForegroundColorBrush"];
             YAxis.AxisLabels = new AxisLabels();
-            YAxis.AxisLabels.FontColor = (System.Windows.Media.Brush)App.Current.Resources["DefaultForegroundColorBrush"];
+            YAxis.AxisLabels.FontColor = (System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["DefaultForegroundColorBrush"];
             this.MyChart.AxesY.Add(YAxis);
 
             XAxis = new Axis();
             XAxis.AxisMinimum = 0;
             XAxis.AxisMaximum = 30;
             XAxis.Interval = 1;
-            XAxis.LineColor = (Brush)App.Current.Resources["DefaultBorderColorBrush"];
+            XAxis.LineColor = (Brush)BrainYogaJournalApplication.Current.Resources["DefaultBorderColorBrush"];
             XAxis.Title = AppStrings.RecorderXAxisLabel;
             XAxis.AxisLabels = new AxisLabels();
-            XAxis.AxisLabels.FontColor = (System.Windows.Media.Brush)App.Current.Resources["DefaultForegroundColorBrush"];
-            XAxis.TitleFontColor = (System.Windows.Media.Brush)App.Current.Resources["DefaultForegroundColorBrush"];
+            XAxis.AxisLabels.FontColor = (System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["DefaultForegroundColorBrush"];
+            XAxis.TitleFontColor = (System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["DefaultForegroundColorBrush"];
             this.MyChart.AxesX.Add(XAxis);
 
             attentionSeries = new DataSeries();
@@ -270,8 +270,8 @@ namespace BrainYogaJournal
             }
             else if (!this.isRecording && e.Canceled)
             {
-                ((UserControlContainer)App.Current.RootVisual).GetControl<MainPage>().UpdateCalendarSessions();
-                ((UserControlContainer)App.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
+                ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().UpdateCalendarSessions();
+                ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
             }
             else
             {
@@ -322,8 +322,8 @@ namespace BrainYogaJournal
             // again.
             this.sessionData.Clear();
             this.sessionDataCalcAchivements.Clear();
-            ((UserControlContainer)App.Current.RootVisual).GetControl<MainPage>().UpdateCalendarSessions();
-            ((UserControlContainer)App.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
+            ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().UpdateCalendarSessions();
+            ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
         }
 
         void c_Closed(object sender, EventArgs e)
@@ -335,7 +335,7 @@ namespace BrainYogaJournal
             }
             else
             {
-                ((UserControlContainer)App.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
+                ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
             }
         }
 
