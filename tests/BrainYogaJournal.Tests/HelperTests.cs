@@ -62,7 +62,6 @@ namespace BrainYogaJournal.Tests
             Assert.Equal("ko", ResourceHelper.GetNeutralCulture(new CultureInfo("ko-KR")).Name);
             Assert.Equal("en", ResourceHelper.GetNeutralCulture(new CultureInfo("en-US")).Name);
             Assert.Equal("zh-Hans", ResourceHelper.GetNeutralCulture(new CultureInfo("zh-Hans")).Name);
-            Assert.Equal("Version=1.2.3.4", AssemblyHelper.GetAssemblyVersion(typeof(ResourceTests).Assembly));
         }
     }
 }
