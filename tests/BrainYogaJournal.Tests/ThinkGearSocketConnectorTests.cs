@@ -27,6 +27,21 @@ namespace BrainYogaJournal.Tests
         private readonly ManualResetEvent completed = new ManualResetEvent(false);
         private ConnectionCompletedEventArgs completion;
 
+        /// <summary>
+        /// A listener on a free loopback port, playing the ThinkGear Connector service.
+        /// </summary>
+        private static TcpListener StartService()
+        {
+            TcpListener service = new TcpListener(IPAddress.Loopback, 0);
+            service.Start();
+            return service;
+        }
+
+        private static int PortOf(TcpListener service)
+        {
+            return ((IPEndPoint)service.LocalEndpoint).Port;
+        }
+
         private ThinkGearSocketConnector Connect(int port)
         {
             SynchronizationContext.SetSynchronizationContext(new InlineContext());
@@ -40,9 +55,8 @@ namespace BrainYogaJournal.Tests
         [Fact]
         public void PacketsArriveInOrderUntilTheServiceCloses()
         {
-            TcpListener service = new TcpListener(IPAddress.Loopback, 0);
-            service.Start();
-            Connect(((IPEndPoint)service.LocalEndpoint).Port);
+            TcpListener service = StartService();
+            Connect(PortOf(service));
             string request;
             using (TcpClient client = service.AcceptTcpClient())
             {
@@ -75,9 +89,8 @@ namespace BrainYogaJournal.Tests
         [Fact]
         public void EndConnectCompletesAsCanceled()
         {
-            TcpListener service = new TcpListener(IPAddress.Loopback, 0);
-            service.Start();
-            ThinkGearSocketConnector connector = Connect(((IPEndPoint)service.LocalEndpoint).Port);
+            TcpListener service = StartService();
+            ThinkGearSocketConnector connector = Connect(PortOf(service));
             using (TcpClient client = service.AcceptTcpClient())
             {
                 Assert.Throws<ArgumentException>(() => connector.BeginConnect(5000));
@@ -93,9 +106,8 @@ namespace BrainYogaJournal.Tests
         [Fact]
         public void NothingListeningCompletesWithAnError()
         {
-            TcpListener unused = new TcpListener(IPAddress.Loopback, 0);
-            unused.Start();
-            int port = ((IPEndPoint)unused.LocalEndpoint).Port;
+            TcpListener unused = StartService();
+            int port = PortOf(unused);
             unused.Stop();
 
             Connect(port);
