@@ -49,7 +49,7 @@ namespace BrainYogaJournal.Helpers
             model.colorspace = ColorSpace.RGB;
             using (Stream stream = dialog.OpenFile())
             {
-                new JpegEncoder(new Image(model, raster), jpegQuality, stream).Encode();
+                new JpegEncoder(new FluxJpeg.Core.Image(model, raster), jpegQuality, stream).Encode();
             }
         }
     }
