@@ -51,7 +51,7 @@ namespace Alchemy.Hardware
 
         /// <summary>
         /// Maps task id to its AsyncOperation; a missing entry means the task is ended or stopped.
-        /// All writes take the SyncRoot lock.
+        /// All reads and writes take the SyncRoot lock.
         /// </summary>
         private Dictionary<object, object> userStateToLifetime = new Dictionary<object, object>();
 
@@ -102,8 +102,10 @@ namespace Alchemy.Hardware
         public void EndParsingTask(int taskId)
         {
             object state;
-            // This read is not under the lock, so it can race with a concurrent add or remove.
-            userStateToLifetime.TryGetValue(taskId, out state);
+            lock (((ICollection)userStateToLifetime).SyncRoot)
+            {
+                userStateToLifetime.TryGetValue(taskId, out state);
+            }
             AsyncOperation asyncOp = state as AsyncOperation;
 
             if (asyncOp != null)
@@ -122,7 +124,10 @@ namespace Alchemy.Hardware
         public bool ParsingTaskCanceled(int taskId)
         {
             object state;
-            return !userStateToLifetime.TryGetValue(taskId, out state) || state == null;
+            lock (((ICollection)userStateToLifetime).SyncRoot)
+            {
+                return !userStateToLifetime.TryGetValue(taskId, out state) || state == null;
+            }
         }
 
         protected abstract void ParseStream(AsyncOperation asyncOp);
