@@ -66,13 +66,13 @@ namespace Alchemy.Windows.Controls
             DependencyProperty.Register("FirstCalendarDay",
             typeof(DateTime),
             typeof(Calendar),
-            new PropertyMetadata(null));
+            new PropertyMetadata(DateTime.MinValue));
 
         public static readonly DependencyProperty LastCalendarDayProperty =
             DependencyProperty.Register("LastCalendarDay",
             typeof(DateTime),
             typeof(Calendar),
-            new PropertyMetadata(null));
+            new PropertyMetadata(DateTime.MinValue));
 
         #endregion
 

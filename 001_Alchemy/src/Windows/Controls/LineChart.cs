@@ -49,8 +49,8 @@ namespace Alchemy.Windows.Controls
 
             /// <summary>
             /// Wires path to geometry to figure to segment once, so later changes only touch the
-            /// point collection, start point and transform. The figure starts at the origin until a
-            /// cull moves it.
+            /// point collection, start point and transform. The figure starts at the origin until
+            /// the first point or a cull moves it.
             /// </summary>
             public DataSeries()
             {
@@ -71,11 +71,16 @@ namespace Alchemy.Windows.Controls
 
             /// <summary>
             /// The point is appended to both lists, so it is drawn even outside the viewport until
-            /// the next cull rebuilds the drawn set.
+            /// the next cull rebuilds the drawn set. The first drawn point also becomes the start
+            /// point, as a cull would make it.
             /// </summary>
             public void AddPoint(System.Windows.Point p)
             {
                 Data.Add(p);
+                if (polyLineSegment.Points.Count == 0)
+                {
+                    pathFigure.StartPoint = p;
+                }
                 polyLineSegment.Points.Add(p);
             }
 
@@ -428,7 +433,12 @@ namespace Alchemy.Windows.Controls
         }
         public static void BackGroundBushChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
         {
-            ((LineChart)d).graphCanvas.Background = (Brush)e.NewValue;
+            // Before the template is applied there is no canvas; the template binds its
+            // background to this property.
+            if (((LineChart)d).graphCanvas != null)
+            {
+                ((LineChart)d).graphCanvas.Background = (Brush)e.NewValue;
+            }
         }
         #endregion
 
@@ -461,6 +471,12 @@ namespace Alchemy.Windows.Controls
             this.pointToolTip.PlacementTarget = this.graphCanvas;
             this.pointToolTip.Foreground = new SolidColorBrush(Colors.Black);
             this.pointToolTip.Background = new SolidColorBrush(Colors.Gray);
+            // Loaded comes again each time the control is put back in the tree, so the handlers
+            // are removed first to keep one subscription each.
+            this.graphCanvas.MouseMove -= graphCanvas_MouseMove;
+            this.graphCanvas.MouseLeftButtonDown -= graphCanvas_MouseDown;
+            this.graphCanvas.MouseLeave -= graphCanvas_MouseLeave;
+            this.graphCanvas.SizeChanged -= graphCanvas_SizeChanged;
             this.graphCanvas.MouseMove += graphCanvas_MouseMove;
             this.graphCanvas.MouseLeftButtonDown += graphCanvas_MouseDown;
             this.graphCanvas.MouseLeave += graphCanvas_MouseLeave;
@@ -499,7 +515,7 @@ namespace Alchemy.Windows.Controls
                 // Converts canvas pixels to world coordinates with the transform from the last
                 // UpdateGraph.
                 p = screenToWorld.Transform(p);
-                pointToolTip.Content = p.X.ToString(HorizontalTickFormat) + "," + p.Y.ToString(VerticalTickFormat);
+                pointToolTip.Content = p.X.ToString(VerticalTickFormat) + "," + p.Y.ToString(HorizontalTickFormat);
                 graphCanvas.UpdateLayout();
                 pointToolTip.HorizontalOffset = e.GetPosition(graphCanvas).X - pointToolTip.ActualWidth / 2;
                 pointToolTip.VerticalOffset = e.GetPosition(graphCanvas).Y + 32;
@@ -821,6 +837,7 @@ namespace Alchemy.Windows.Controls
 
         public void RemoveDataSeries(string name)
         {
+            this.graphCanvas.Children.Remove(dataSeries[name].Path);
             dataSeries.Remove(name);
         }
 
@@ -928,22 +945,24 @@ namespace Alchemy.Windows.Controls
             // counterpart of ty on the X axis.
             double tz = (GraphViewPort.Y_MIN + (GraphViewPort.Y_RANGE / 2)) * sz;
 
-            // For example, with X_MIN -50, X_RANGE 100 and width 200, sy is 2 and ty starts at 0.
-            // That is below 100, so ty becomes 100 and world x -50 maps to pixel 0.
+            // Either way ty becomes half the width less the centre's offset, the pixel of world x
+            // 0. For example, with X_MIN -50, X_RANGE 100 and width 200, sy is 2 and ty starts at
+            // 0, so ty becomes 100 and world x -50 maps to pixel 0.
             if (NumericHelper.CompareDouble(ty, graphCanvas.ActualWidth / 2) == -1)
             {
-                ty += graphCanvas.ActualWidth / 2;
+                ty = -ty + (graphCanvas.ActualWidth / 2);
             }
             else
             {
                 ty = -ty + (graphCanvas.ActualWidth / 2);
             }
 
-            // For example, with Y_MIN -50, Y_RANGE 100 and height 100, sz is 1 and tz starts at 0,
-            // so tz becomes 50 and world y 50 maps to pixel 0.
+            // Either way tz becomes half the height plus the centre's offset, the pixel of world y
+            // 0. For example, with Y_MIN -50, Y_RANGE 100 and height 100, sz is 1 and tz starts at
+            // 0, so tz becomes 50 and world y 50 maps to pixel 0.
             if (NumericHelper.CompareDouble(tz, graphCanvas.ActualHeight / 2) == -1)
             {
-                tz = -tz + (graphCanvas.ActualHeight / 2);
+                tz += (graphCanvas.ActualHeight / 2);
             }
             else
             {
