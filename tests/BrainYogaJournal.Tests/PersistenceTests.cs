@@ -96,6 +96,32 @@ namespace BrainYogaJournal.Tests
             restarted.RemoveUser("Alice");
             Assert.All(aliceFiles, f => Assert.False(File.Exists(Path.Combine(folder, f))));
             Assert.Equal(new[] { SampleUsers.ZenMasterUser, "Bob" }, Start().Users.Select(u => u.Name));
+
+            Persistence cleared = Start();
+            cleared.SelectUser(bob);
+            cleared.DeleteAllUsers();
+            Assert.DoesNotContain(Start().Users, u => u.Id == bob);
+        }
+
+        [Fact]
+        public void UnreadableFilesAreReportedAndNotReplaced()
+        {
+            Persistence p = Start();
+            Guid user = AddAndSelect(p, "Alice");
+            p.Save();
+            foreach (string name in new[] { "data_" + user + ".xml", "memodata_" + user + ".xml" })
+            {
+                string file = Path.Combine(folder, name);
+                string kept = File.ReadAllText(file);
+                File.WriteAllText(file, "not xml");
+                Assert.Throws<InvalidOperationException>(() => Start().SelectUser(user));
+                File.WriteAllText(file, kept);
+            }
+
+            string userFile = Path.Combine(folder, "userdata.xml");
+            File.WriteAllText(userFile, "not xml");
+            Assert.Throws<InvalidOperationException>(() => Start());
+            Assert.Equal("not xml", File.ReadAllText(userFile));
         }
 
         [Fact]
@@ -152,6 +178,12 @@ namespace BrainYogaJournal.Tests
             Assert.Equal("second", restarted.MemoDataString(day));
             Assert.Equal(2, restarted.MemoData().Count);
             Assert.Single(restarted.ReturnMemoData(day, day));
+
+            DateTime evening = day.AddDays(3).AddHours(18);
+            restarted.AddNewMemo("noon", evening.AddHours(-6));
+            restarted.AddNewMemo("evening", evening);
+            Assert.Equal("evening", restarted.MemoDataString(evening.Date));
+            Assert.Equal(3, restarted.MemoData().Count);
         }
     }
 }

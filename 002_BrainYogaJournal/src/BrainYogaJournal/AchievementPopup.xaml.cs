@@ -64,7 +64,7 @@ namespace BrainYogaJournal
 
         public void SetIconNeuroskyTask()
         {
-            Icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(neuroskyTaskIconPath));
+            Icon.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(neuroskyTaskIconPath, UriKind.RelativeOrAbsolute));
         }
     }
 }

@@ -102,6 +102,7 @@ namespace BrainYogaJournal
                 myReadStream = System.IO.File.Open(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments) + "\\BrainYogaJournal\\Settings.txt", System.IO.FileMode.Open, System.IO.FileAccess.Read);
                 myStreamReader = new System.IO.StreamReader(myReadStream);
                 string languageCode = myStreamReader.ReadToEnd();
+                myStreamReader.Close();
                 return ResourceHelper.GetNeutralCulture(new CultureInfo(languageCode));
             }
             catch
@@ -137,10 +138,11 @@ namespace BrainYogaJournal
             catch (ListenFailedException)
             {
                 Grid w = new Grid();
-                // Waits for the replacement root to load before showing the box, so it opens over
-                // a live visual tree.
+                // The root visual can be set only once, so the grid takes the splash screen's
+                // place in the container. The box waits for the grid to load, so it opens over a
+                // live visual tree.
                 w.Loaded += new RoutedEventHandler(w_Loaded);
-                RootVisual = w;
+                controlContainer.SwitchControl(w);
             }
 
         }

@@ -111,7 +111,7 @@ namespace BrainYogaJournal
             }
             if (addUser)
             {
-                if (tbUserName.Text.Length > 0)
+                if (name.Length > 0)
                 {
                     p.AddUser(tbUserName.Text);
                     updateList();

@@ -133,10 +133,6 @@ namespace BrainYogaJournal
             settingsButton.MouseLeave += ToolButtonAnimationHelper.ToolbarButton_MouseLeave;
             settingsButton.LostFocus += ToolButtonAnimationHelper.ToolbarButton_LostFocus;
 
-            settingsButton.MouseEnter += ToolButtonAnimationHelper.ToolbarButton_MouseEnter;
-            settingsButton.MouseLeave += ToolButtonAnimationHelper.ToolbarButton_MouseLeave;
-            settingsButton.LostFocus += ToolButtonAnimationHelper.ToolbarButton_LostFocus;
-
             achievementssButton.MouseEnter += ToolButtonAnimationHelper.ToolbarButton_MouseEnter;
             achievementssButton.MouseLeave += ToolButtonAnimationHelper.ToolbarButton_MouseLeave;
             achievementssButton.LostFocus += ToolButtonAnimationHelper.ToolbarButton_LostFocus;
@@ -180,6 +176,8 @@ namespace BrainYogaJournal
 
         void Current_CheckAndDownloadUpdateCompleted(object sender, CheckAndDownloadUpdateCompletedEventArgs e)
         {
+            // Only the automatic check answers here, so a later manual check gets its own box.
+            BrainYogaJournalApplication.Current.CheckAndDownloadUpdateCompleted -= new CheckAndDownloadUpdateCompletedEventHandler(Current_CheckAndDownloadUpdateCompleted);
             if (e.UpdateAvailable)
             {
                 CustomMessageBox cMsgBox = new CustomMessageBox();
@@ -342,6 +340,19 @@ namespace BrainYogaJournal
                     }
                 }
 
+                // Every shown day is reset first, so a day that no longer holds data loses its
+                // icons, hover handlers and tooltip, and the days that do get one handler each.
+                for (DateTime day = calendar1.FirstCalendarDay; day <= calendar1.LastCalendarDay; day = day.AddDays(1))
+                {
+                    CalendarItem dayItem = calendar1.GetCalendarItem(day);
+                    dayItem.ApplyTemplate();
+                    dayItem.ContentGridChildren.Clear();
+                    dayItem.MouseEnter -= CalendarItemAnimationHelper.CalendarItem_MouseEnter;
+                    dayItem.MouseLeave -= CalendarItemAnimationHelper.CalendarItem_MouseLeave;
+                    dayItem.LostFocus -= CalendarItemAnimationHelper.CalendarItem_LostFocus;
+                    ToolTipService.SetToolTip(dayItem, null);
+                }
+
                 foreach (KeyValuePair<DateTime, CalendarContents> kvp in sessionsWithMemosDictionary)
                 {
                     DateTime date;
@@ -369,7 +380,7 @@ namespace BrainYogaJournal
                     // Calendar source code. As the control does not have methods virtual, the option of overriding is moot. 
                     calendarItem.MouseEnter += CalendarItemAnimationHelper.CalendarItem_MouseEnter;
                     calendarItem.MouseLeave += CalendarItemAnimationHelper.CalendarItem_MouseLeave;
-                    calendarItem.MouseLeave += CalendarItemAnimationHelper.CalendarItem_LostFocus;
+                    calendarItem.LostFocus += CalendarItemAnimationHelper.CalendarItem_LostFocus;
                     
                     memoPreview = calendarPersistance.MemoDataString(calendarItem.Date);
                     // A tooltip is set only when the day has memo text. Null and empty strings set
@@ -411,8 +422,8 @@ namespace BrainYogaJournal
               
                 if (dp.SelectedDate1 != null && dp.SelectedDate2 != null)
                 {
-                    // The two dates are ordered so the title always reads earliest to latest.
-                    // Picking the 10th and then the 3rd gives a title of the 3rd to the 10th.
+                    // The two dates are ordered so the title and the report always run earliest to
+                    // latest. Picking the 10th and then the 3rd gives the 3rd to the 10th.
                     if (dp.SelectedDate1 > dp.SelectedDate2)
                     {
                         thisDate1 = dp.SelectedDate2.Value;
@@ -430,7 +441,7 @@ namespace BrainYogaJournal
 
                     cw.Title = AppStrings.ProgressReportTitle + " " + thisDate1.ToLongDateString() + " - " + thisDate2.ToLongDateString();
 
-                    cw.Content = new SessionReportControl(calendarPersistance, dp.date1.SelectedDate.Value, dp.Date2.SelectedDate.Value);
+                    cw.Content = new SessionReportControl(calendarPersistance, thisDate1, thisDate2);
                     cw.Show();
                     // Returning here lets the picker finish closing once the report window is
                     // open.

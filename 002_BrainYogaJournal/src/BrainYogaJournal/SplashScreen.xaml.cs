@@ -9,6 +9,7 @@ using System.Threading;
 using System.ComponentModel;
 using BrainYogaJournal.Localization;
 using Alchemy.Helpers;
+using BrainYogaJournal.Helpers;
 
 
 namespace BrainYogaJournal
@@ -197,6 +198,13 @@ namespace BrainYogaJournal
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    // Stored data that could not be read stops the start here, so nothing is
+                    // shown or saved in its place.
+                    if (rwcea.Error != null)
+                    {
+                        ShowLoadError(rwcea.Error);
+                        return;
+                    }
                     // Guid.Empty means no user is stored, so the sign-in dialog is shown instead
                     // of loading a profile.
                     if (p.CurrentUser == Guid.Empty)
@@ -258,6 +266,14 @@ namespace BrainYogaJournal
             {
                 this.Dispatcher.BeginInvoke(new Action(() =>
                 {
+                    // A user whose data could not be read is not opened; the sign-in dialog comes
+                    // back under the message, so another user can be chosen.
+                    if (rwcea.Error != null)
+                    {
+                        w.Show();
+                        ShowLoadError(rwcea.Error);
+                        return;
+                    }
                     animatedImage.Visibility = System.Windows.Visibility.Visible;
                     // Profile settings are loaded after SelectUser finishes and before MainPage is
                     // built.
@@ -276,6 +292,14 @@ namespace BrainYogaJournal
             };
 
             worker.RunWorkerAsync();
+        }
+
+        private void ShowLoadError(Exception error)
+        {
+            CustomMessageBox msg = new CustomMessageBox();
+            msg.Message = error.Message;
+            msg.CancelButton.Visibility = System.Windows.Visibility.Collapsed;
+            msg.Show();
         }
 
         private LoginWindow w;

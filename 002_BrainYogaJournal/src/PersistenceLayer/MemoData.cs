@@ -56,15 +56,15 @@ namespace PersistenceLayer
             {
                 m = new Memo();
                 m.Text = memoText;
-                // The date is stored as passed, time of day included.
-                m.Date = date;
+                // Only the day is stored, so day lookups find the memo and later adds replace it.
+                m.Date = date.Date;
                 memos.Add(m);
             }
             else
             {
                 m = temp[0];
                 m.Text = memoText;
-                m.Date = date;
+                m.Date = date.Date;
             }
         }
         /// <summary>

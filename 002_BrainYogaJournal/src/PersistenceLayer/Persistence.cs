@@ -307,7 +307,7 @@ namespace PersistenceLayer
         public void SelectUser(Guid userID)
         {
             // The memo and main files are chosen by id, so id must be set before they are loaded.
-            // A missing or unreadable file leaves empty data for this user.
+            // A missing file leaves empty data for this user; an unreadable one throws.
             id = userID;
             GetMemoXmlFile(GetMemoFilePath());
             GetXmlFile(GetMainFilePath());
@@ -503,7 +503,7 @@ namespace PersistenceLayer
         public void DeleteAllUsers()
         {
             userPersistence = new UserPersistence();
-            
+            SaveUsers();
             Save();
         }
 
@@ -539,6 +539,13 @@ namespace PersistenceLayer
             catch
             {
 
+            }
+            finally
+            {
+                if (localTextReader != null)
+                {
+                    localTextReader.Close();
+                }
             }
         }
 
@@ -827,7 +834,7 @@ namespace PersistenceLayer
             returnSession.UserData.Add(sessionData);
             returnSession.SessionData = ReturnListSessionData(returnSession.UserData);
             List<Memo> tempMemos = new List<Memo>();
-            tempMemos.AddRange(memos.GetMemos(sessionData.SessionStart.Date));
+            tempMemos.AddRange(memos.GetMemos(sessionData.SessionStart.ToLocalTime().Date));
             returnSession.MemosData = tempMemos;
             return returnSession;
         }
@@ -1092,18 +1099,14 @@ namespace PersistenceLayer
                 {
                     localTextReader = new StreamReader(filePath);
                     string xmlString = localTextReader.ReadToEnd();
-                    // A file that fails to parse is treated like a missing one and yields an empty
-                    // list. The next Save then writes that empty list over the old file.
+                    // A file that fails to read or parse throws, so the next Save cannot write an
+                    // empty list over it.
                     listPersistence = SerializationHelper.Deserialize<ListSessions>(xmlString);
                 }
                 else
                 {
                     listPersistence = new ListSessions();
                 }
-            }
-            catch
-            {
-                listPersistence = new ListSessions();
             }
             finally
             {
@@ -1128,7 +1131,7 @@ namespace PersistenceLayer
                 {
                     localTextReader = new StreamReader(filePath);
                     string xmlString = localTextReader.ReadToEnd();
-                    // An unreadable memo file yields empty memos, which the next Save writes over
+                    // An unreadable memo file throws, so the next Save cannot write empty memos over
                     // it.
                     memos = SerializationHelper.Deserialize<MemoData>(xmlString);
                 }
@@ -1136,10 +1139,6 @@ namespace PersistenceLayer
                 {
                     memos = new MemoData();
                 }
-            }
-            catch
-            {
-                memos = new MemoData();
             }
             finally
             {
@@ -1164,8 +1163,8 @@ namespace PersistenceLayer
                 {
                     localTextReader = new StreamReader(filePath);
                     string xmlString = localTextReader.ReadToEnd();
-                    // An unreadable user file yields an empty user list, which the next SaveUsers
-                    // writes over it.
+                    // An unreadable user file throws, so the next SaveUsers cannot write an empty
+                    // user list over it.
                     userPersistence = SerializationHelper.Deserialize<UserPersistence> (xmlString);
                    
                 }
@@ -1173,10 +1172,6 @@ namespace PersistenceLayer
                 {
                     userPersistence = new UserPersistence();
                 }
-            }
-            catch
-            {
-                userPersistence = new UserPersistence();
             }
             finally
             {
