@@ -703,7 +703,7 @@ namespace Alchemy.Windows.Controls
                 // The rotation turns about the label's top-left corner, since
                 // RenderTransformOrigin is not set.
                 rotateTransform.Angle = -45;
-                verticalTickLabels[i].RenderTransform = rotateTransform; ;
+                verticalTickLabels[i].RenderTransform = rotateTransform;
             }
             // The axis canvas is sized to the widest label, because rotated labels need space that
             // grows with their width.
@@ -918,12 +918,12 @@ namespace Alchemy.Windows.Controls
         /// </summary>
         private Transform ScreenToWorldTransform()
         {
-            double sy = GraphViewPort.X_RANGE / graphCanvas.ActualWidth;
-            double sz = GraphViewPort.Y_RANGE / graphCanvas.ActualHeight;
+            double sx = GraphViewPort.X_RANGE / graphCanvas.ActualWidth;
+            double sy = GraphViewPort.Y_RANGE / graphCanvas.ActualHeight;
 
             // For example, with X_RANGE 100, X_MIN -50 and a 200 pixel wide canvas, pixel x 0
             // gives world -50 and pixel x 200 gives world 50. Pixel y 0 gives Y_MAX.
-            Matrix m = new Matrix(sy, 0, 0, -sz, GraphViewPort.X_MIN, GraphViewPort.Y_MAX);
+            Matrix m = new Matrix(sx, 0, 0, -sy, GraphViewPort.X_MIN, GraphViewPort.Y_MAX);
             MatrixTransform mt = new MatrixTransform();
             mt.Matrix = m;
             return mt;
@@ -936,43 +936,29 @@ namespace Alchemy.Windows.Controls
         private Transform WorldToScreenTransform()
         {
             //Get Scale
-            double sy = graphCanvas.ActualWidth / GraphViewPort.X_RANGE;
-            double sz = graphCanvas.ActualHeight / GraphViewPort.Y_RANGE;
+            double sx = graphCanvas.ActualWidth / GraphViewPort.X_RANGE;
+            double sy = graphCanvas.ActualHeight / GraphViewPort.Y_RANGE;
 
             //Calculate transposition factors
-            double ty = (GraphViewPort.X_MIN + (GraphViewPort.X_RANGE / 2)) * sy;
-            // tz starts as the vertical centre of the viewport expressed in pixels, the
-            // counterpart of ty on the X axis.
-            double tz = (GraphViewPort.Y_MIN + (GraphViewPort.Y_RANGE / 2)) * sz;
+            double tx = (GraphViewPort.X_MIN + (GraphViewPort.X_RANGE / 2)) * sx;
+            // ty starts as the vertical centre of the viewport expressed in pixels, the
+            // counterpart of tx on the X axis.
+            double ty = (GraphViewPort.Y_MIN + (GraphViewPort.Y_RANGE / 2)) * sy;
 
-            // Either way ty becomes half the width less the centre's offset, the pixel of world x
-            // 0. For example, with X_MIN -50, X_RANGE 100 and width 200, sy is 2 and ty starts at
-            // 0, so ty becomes 100 and world x -50 maps to pixel 0.
-            if (NumericHelper.CompareDouble(ty, graphCanvas.ActualWidth / 2) == -1)
-            {
-                ty = -ty + (graphCanvas.ActualWidth / 2);
-            }
-            else
-            {
-                ty = -ty + (graphCanvas.ActualWidth / 2);
-            }
+            // tx becomes half the width less the centre's offset, the pixel of world x 0. For
+            // example, with X_MIN -50, X_RANGE 100 and width 200, sx is 2 and tx starts at 0, so tx
+            // becomes 100 and world x -50 maps to pixel 0.
+            tx = -tx + (graphCanvas.ActualWidth / 2);
 
-            // Either way tz becomes half the height plus the centre's offset, the pixel of world y
-            // 0. For example, with Y_MIN -50, Y_RANGE 100 and height 100, sz is 1 and tz starts at
-            // 0, so tz becomes 50 and world y 50 maps to pixel 0.
-            if (NumericHelper.CompareDouble(tz, graphCanvas.ActualHeight / 2) == -1)
-            {
-                tz += (graphCanvas.ActualHeight / 2);
-            }
-            else
-            {
-                tz += (graphCanvas.ActualHeight / 2);
-            }
+            // ty becomes half the height plus the centre's offset, the pixel of world y 0. For
+            // example, with Y_MIN -50, Y_RANGE 100 and height 100, sy is 1 and ty starts at 0, so ty
+            // becomes 50 and world y 50 maps to pixel 0.
+            ty += (graphCanvas.ActualHeight / 2);
 
             MatrixTransform mt = new MatrixTransform();
             // The negative Y scale flips the axis so that larger world Y values are drawn higher
             // on the canvas.
-            mt.Matrix = new Matrix(sy, 0, 0, -1 * sz, ty, tz);
+            mt.Matrix = new Matrix(sx, 0, 0, -sy, tx, ty);
             return mt;
         }
         #endregion
