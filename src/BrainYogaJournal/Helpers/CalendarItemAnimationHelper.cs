@@ -21,24 +21,24 @@ namespace BrainYogaJournal.Helpers
         }
 
         /// <summary>
-        /// The names are swapped, so index 1 fades out and index 0 back in. This undoes MouseEnter.
+        /// The hover image fades out and the normal image back in. This undoes MouseEnter.
         /// </summary>
         public static void CalendarItem_MouseLeave(object sender, MouseEventArgs e)
         {
             CalendarItem calendarItem = sender as CalendarItem;
-            Image blurImage = calendarItem.ContentGridChildren[0] as Image;
-            Image normalImage = calendarItem.ContentGridChildren[1] as Image;
-            AnimationHelper.InitializeFadeAnimation(normalImage, true);
-            AnimationHelper.InitializeFadeAnimation(blurImage, false);
+            Image normalImage = calendarItem.ContentGridChildren[0] as Image;
+            Image blurImage = calendarItem.ContentGridChildren[1] as Image;
+            AnimationHelper.InitializeFadeAnimation(blurImage, true);
+            AnimationHelper.InitializeFadeAnimation(normalImage, false);
         }
 
         public static void CalendarItem_LostFocus(object sender, RoutedEventArgs e)
         {
             CalendarItem calendarItem = sender as CalendarItem;
-            Image blurImage = calendarItem.ContentGridChildren[0] as Image;
-            Image normalImage = calendarItem.ContentGridChildren[1] as Image;
-            AnimationHelper.InitializeFadeAnimation(normalImage, true);
-            AnimationHelper.InitializeFadeAnimation(blurImage, false);
+            Image normalImage = calendarItem.ContentGridChildren[0] as Image;
+            Image blurImage = calendarItem.ContentGridChildren[1] as Image;
+            AnimationHelper.InitializeFadeAnimation(blurImage, true);
+            AnimationHelper.InitializeFadeAnimation(normalImage, false);
         }
     }
 

@@ -21,25 +21,24 @@ namespace BrainYogaJournal.Helpers
         }
 
         /// <summary>
-        /// The local names are swapped here, so index 1 fades out and index 0 fades in. This
-        /// reverses MouseEnter.
+        /// The hover image fades out and the normal image fades in. This reverses MouseEnter.
         /// </summary>
         public static void ToolbarButton_MouseLeave(object sender, MouseEventArgs e)
         {
             GlassButton appButton = sender as GlassButton;
-            Image blurImage = (appButton.Content as Grid).Children[0] as Image;
-            Image normalImage = (appButton.Content as Grid).Children[1] as Image;
-            AnimationHelper.InitializeFadeAnimation(normalImage, true);
-            AnimationHelper.InitializeFadeAnimation(blurImage, false);
+            Image normalImage = (appButton.Content as Grid).Children[0] as Image;
+            Image blurImage = (appButton.Content as Grid).Children[1] as Image;
+            AnimationHelper.InitializeFadeAnimation(blurImage, true);
+            AnimationHelper.InitializeFadeAnimation(normalImage, false);
         }
 
         public static void ToolbarButton_LostFocus(object sender, RoutedEventArgs e)
         {
             GlassButton appButton = sender as GlassButton;
-            Image blurImage = (appButton.Content as Grid).Children[0] as Image;
-            Image normalImage = (appButton.Content as Grid).Children[1] as Image;
-            AnimationHelper.InitializeFadeAnimation(normalImage, true);
-            AnimationHelper.InitializeFadeAnimation(blurImage, false);
+            Image normalImage = (appButton.Content as Grid).Children[0] as Image;
+            Image blurImage = (appButton.Content as Grid).Children[1] as Image;
+            AnimationHelper.InitializeFadeAnimation(blurImage, true);
+            AnimationHelper.InitializeFadeAnimation(normalImage, false);
         }
     }
 
