@@ -48,10 +48,9 @@ namespace PersistenceLayer
         public void AddMemo(string memoText, DateTime date)
         {
             Memo m = null;
-            List<Memo> temp = new List<Memo>();
             // Matching is by day only, so a date keeps at most one memo; a second add for that day
             // replaces the text.
-            temp = memos.Where(memo => memo.Date == date.Date).ToList();
+            List<Memo> temp = memos.Where(memo => memo.Date == date.Date).ToList();
             if (temp.Count == 0)
             {
                 m = new Memo();

@@ -405,18 +405,18 @@ namespace PersistenceLayer
         /// <returns>Language for the user specified, if none are available, null.</returns>
         public string GetUserLanguage(Guid id)
         {
-            User User;
+            User user;
 
             try
             {
                 // An unknown id gives null instead of an exception.
-                User = userPersistence.Users.First(m => m.Id == id);
+                user = userPersistence.Users.First(m => m.Id == id);
             }
             catch
             {
                 return null;
             }
-            return User.Language;
+            return user.Language;
         }
  
         /// <summary>
@@ -426,17 +426,17 @@ namespace PersistenceLayer
         /// <returns>Theme for the user specified, if none are available, null.</returns>
         public string GetUserTheme(Guid id)
         {
-            User User;
+            User user;
 
             try
             {
-                User = userPersistence.Users.First(m => m.Id == id);
+                user = userPersistence.Users.First(m => m.Id == id);
             }
             catch
             {
                 return null;
             }
-            return User.Theme;
+            return user.Theme;
         }
 
         /// <summary>
@@ -490,8 +490,7 @@ namespace PersistenceLayer
             // Session files are deleted while the old list still holds their ids, because those
             // ids are gone once the list is replaced. Save then overwrites the main and memo files
             // with the empty data.
-            List<GlobalPersistence> tempSessions = listPersistence.Sessions;
-            DeleteListSessionData(tempSessions);
+            DeleteListSessionData(listPersistence.Sessions);
             listPersistence = new ListSessions();
             memos.ClearMemos();
             Save();
@@ -869,8 +868,7 @@ namespace PersistenceLayer
         /// <returns></returns>
         private string GetSessionFilePath(Guid id)
         {
-            string paths = Path.Combine(fileDirectory, sessionfileName + id.ToString() + sessionfileExtension);
-            return paths;
+            return Path.Combine(fileDirectory, sessionfileName + id.ToString() + sessionfileExtension);
         }
 
         private string GetMemoFilePath()
