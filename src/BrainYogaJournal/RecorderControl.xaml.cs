@@ -24,8 +24,7 @@ namespace BrainYogaJournal
         /// Consecutive packets with a poor-signal value of 200 needed before the meter switches to
         /// its no-signal state (-1).
         /// </summary>
-        private const int noDataThreshold1 = 6;
-        private const int noDataThreshold2 = 3;
+        private const int noDataThreshold = 6;
         
         private int maxPoints = 30;
         private ThinkGearSocketConnector tgsp;
@@ -33,7 +32,7 @@ namespace BrainYogaJournal
         /// Taken from the application resources under the key "Persistance"; the constructor that
         /// takes a Persistence replaces it.
         /// </summary>
-        public Persistence p = ((PersistenceLayer.Persistence)BrainYogaJournalApplication.Current.Resources["Persistance"] as Persistence);
+        public Persistence p = (Persistence)BrainYogaJournalApplication.Current.Resources["Persistance"];
         private StackPanel sp = new StackPanel();
         private Axis YAxis;
         private Axis XAxis;
@@ -45,9 +44,9 @@ namespace BrainYogaJournal
         /// Starting at the threshold makes the very first 200 packet show the no-signal state at
         /// once, not only after six of them.
         /// </summary>
-        private int nodataCount = noDataThreshold1;
+        private int nodataCount = noDataThreshold;
         private DateTime startTime;
-         private CustomMessageBox c;
+         private CustomMessageBox connectorMessageBox;
          private bool isRecording = false;
          BeginRecordingPopup recPopUp;
          private List<EsenseEventArgs> sessionData;
@@ -65,20 +64,20 @@ namespace BrainYogaJournal
         {
             InitializeComponent();
 
-            c = new CustomMessageBox();
-            c.Message = AppStrings.conntectorWindowMessage;
-            c.MessageBoxTitle = AppStrings.connectorWindowTitle;
-            c.messageTextBlock.Margin = new Thickness(5.0);
-            c.messageTextBlock.FontSize = 16.0;
-            c.Width = 420.0;
+            connectorMessageBox = new CustomMessageBox();
+            connectorMessageBox.Message = AppStrings.conntectorWindowMessage;
+            connectorMessageBox.MessageBoxTitle = AppStrings.connectorWindowTitle;
+            connectorMessageBox.messageTextBlock.Margin = new Thickness(5.0);
+            connectorMessageBox.messageTextBlock.FontSize = 16.0;
+            connectorMessageBox.Width = 420.0;
 
             // One image per meter level, signal_0 to signal_4, in ascending order.
-            string[] meterImages = new string[] {"/BrainYogaJournal;component/Images/SignalMeter/signal_" + 0 + ".png", "/BrainYogaJournal;component/Images/SignalMeter/signal_" + 1 + ".png",
-											"/BrainYogaJournal;component/Images/SignalMeter/signal_" + 2 + ".png", "/BrainYogaJournal;component/Images/SignalMeter/signal_" + 3 + ".png",
-											"/BrainYogaJournal;component/Images/SignalMeter/signal_" + 4 + ".png"};
+            string[] meterImages = new string[] {"/BrainYogaJournal;component/Images/SignalMeter/signal_0.png", "/BrainYogaJournal;component/Images/SignalMeter/signal_1.png",
+											"/BrainYogaJournal;component/Images/SignalMeter/signal_2.png", "/BrainYogaJournal;component/Images/SignalMeter/signal_3.png",
+											"/BrainYogaJournal;component/Images/SignalMeter/signal_4.png"};
             signalMeter.ChangeMeterImages(meterImages, 50);
 
-            c.Closed += new EventHandler(c_Closed);
+            connectorMessageBox.Closed += new EventHandler(connectorMessageBox_Closed);
 
             sp.Margin = new Thickness(0, 0, 0, 100.0);
             sp.VerticalAlignment = System.Windows.VerticalAlignment.Bottom;
@@ -111,7 +110,7 @@ namespace BrainYogaJournal
             // completion handlers use XAxis, the series and sessionData.Count.
             InitializeChart();
 
-            this.nodataCount = noDataThreshold1;
+            this.nodataCount = noDataThreshold;
 
             this.sessionData = new List<EsenseEventArgs>();
             this.sessionDataCalcAchivements = new List<EsenseEventArgs>();
@@ -181,7 +180,6 @@ namespace BrainYogaJournal
             this.MyChart.AxesX.Clear();
             this.MyChart.AxesY.Clear();
             this.MyChart.Series.Clear();
-            this.MyChart.Series.Clear();
             this.MyChart.Titles.Clear();
 
             MyChart.BorderThickness = new Thickness(3.0, 0.0, 3.0, 3.0);
@@ -189,7 +187,7 @@ namespace BrainYogaJournal
             MyChart.ScrollingEnabled = false;
 
             Visifire.Charts.Title mytitle = new Visifire.Charts.Title();
-            mytitle.FontColor = (System.Windows.Media.Brush)(System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["CalendarForegroundBrush"];
+            mytitle.FontColor = (System.Windows.Media.Brush)BrainYogaJournalApplication.Current.Resources["CalendarForegroundBrush"];
             mytitle.Text = AppStrings.RecordingChartTitle;
             this.MyChart.Titles.Add(mytitle);
 
@@ -206,7 +204,7 @@ namespace BrainYogaJournal
 
             XAxis = new Axis();
             XAxis.AxisMinimum = 0;
-            XAxis.AxisMaximum = 30;
+            XAxis.AxisMaximum = maxPoints;
             XAxis.Interval = 1;
             XAxis.LineColor = (Brush)BrainYogaJournalApplication.Current.Resources["DefaultBorderColorBrush"];
             XAxis.Title = AppStrings.RecorderXAxisLabel;
@@ -276,8 +274,8 @@ namespace BrainYogaJournal
             else
             {
                 // Connection failed or ended without data: the message box offers a retry, handled
-                // in c_Closed.
-                c.Show();
+                // in connectorMessageBox_Closed.
+                connectorMessageBox.Show();
             }
         }
 
@@ -326,7 +324,7 @@ namespace BrainYogaJournal
             ((UserControlContainer)BrainYogaJournalApplication.Current.RootVisual).GetControl<MainPage>().RecorderToMainPage();
         }
 
-        void c_Closed(object sender, EventArgs e)
+        void connectorMessageBox_Closed(object sender, EventArgs e)
         {
             if(((CustomMessageBox)sender).DialogResult != null && (bool)((CustomMessageBox)sender).DialogResult == true)
             {
@@ -360,7 +358,7 @@ namespace BrainYogaJournal
                 if (ev.PoorSignal == 200) //No data..
                 {
                     nodataCount++;
-                    if (nodataCount >= noDataThreshold1)
+                    if (nodataCount >= noDataThreshold)
                     {
                         this.signalMeter.SetSignalStrength(-1);
                     }
@@ -415,7 +413,7 @@ namespace BrainYogaJournal
                 }
 
                 //Check if we need to scroll graph
-                if ((double)XAxis.ActualAxisMaximum < (double)attentionPoints[attentionPoints.Count-1].XValue || (double)XAxis.ActualAxisMaximum < (double)meditationPoints[meditationPoints.Count - 1].XValue)
+                if (XAxis.ActualAxisMaximum < (double)attentionPoints[attentionPoints.Count-1].XValue || XAxis.ActualAxisMaximum < (double)meditationPoints[meditationPoints.Count - 1].XValue)
                 {
                     removed = true;
                 }
@@ -453,9 +451,6 @@ namespace BrainYogaJournal
                 DoubleAnimation da = new DoubleAnimation();
                 Storyboard sb = new Storyboard();
 
-                sb = new Storyboard();
-
-                da = new DoubleAnimation();
                 // Stays fully visible for 4 s, then fades to transparent over 2 s.
                 da.Duration = new Duration(TimeSpan.FromSeconds(2.0));
                 da.From = 1.0;
@@ -510,11 +505,11 @@ namespace BrainYogaJournal
             {
                 case EsenseType.Attention:
                     pc = this.attentionPoints;
-                    newPoint.YValue = (double)ev.Attention;
+                    newPoint.YValue = ev.Attention;
                     break;
                 case EsenseType.Meditation:
                     pc = this.meditationPoints;
-                    newPoint.YValue = (double)ev.Meditation;
+                    newPoint.YValue = ev.Meditation;
                     break;
                 // Any other EsenseType leaves the chart and the series unchanged.
                 default:
@@ -527,9 +522,6 @@ namespace BrainYogaJournal
             }
             else
             {
-                double x = (double)newPoint.XValue;
-                double lastPointX = (double)pc.Last<DataPoint>().XValue;
-
                 // A packet in the same second as the last point overwrites its Y, so each series
                 // has at most one point per second.
                 if ((double)newPoint.XValue == (double)pc.Last<DataPoint>().XValue)
