@@ -75,34 +75,33 @@ namespace BrainYogaJournal
 
         void SelectLogoImage()
         {
-            ImageBrush newbrush = new ImageBrush();
             System.Globalization.CultureInfo cultureInfo = ResourceHelper.GetNeutralCulture(System.Threading.Thread.CurrentThread.CurrentCulture);
             // The full culture name is compared only for en-US. The Chinese variants and Korean
             // match on the neutral culture, and any other culture falls back to the English logo.
             if (System.Threading.Thread.CurrentThread.CurrentCulture.Name == Localization.SupportedLanguages.en_US)
             {
-                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_White.png"), UriKind.Relative));
-                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_Glow.png"), UriKind.Relative));
+                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_White.png", UriKind.Relative));
+                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_Glow.png", UriKind.Relative));
             }
             else if (cultureInfo.Name == Localization.SupportedLanguages.zh_Hans)
             {
-                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hans_White.png"), UriKind.Relative));
-                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hans_Glow.png"), UriKind.Relative));
+                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hans_White.png", UriKind.Relative));
+                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hans_Glow.png", UriKind.Relative));
             }
             else if (cultureInfo.Name == Localization.SupportedLanguages.zh_Hant)
             {
-                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hant_White.png"), UriKind.Relative));
-                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hant_Glow.png"), UriKind.Relative));
+                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hant_White.png", UriKind.Relative));
+                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_zh_Hant_Glow.png", UriKind.Relative));
             }
             else if (cultureInfo.Name == Localization.SupportedLanguages.ko)
             {
-                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logo_ko_White.png"), UriKind.Relative));
-                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logo_ko_Glow.png"), UriKind.Relative));
+                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logo_ko_White.png", UriKind.Relative));
+                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logo_ko_Glow.png", UriKind.Relative));
             }
             else
             {
-                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_White.png"), UriKind.Relative));
-                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri(string.Format("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_Glow.png"), UriKind.Relative));
+                offLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_White.png", UriKind.Relative));
+                onLogoImage.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("/BrainYogaJournal;component/Images/Logos/Logotype_en_US_Glow.png", UriKind.Relative));
             }
         }
 
@@ -361,7 +360,7 @@ namespace BrainYogaJournal
                     string memoPreview;
 
                     date = kvp.Key;
-                    icons = GetImage(kvp.Value); ;
+                    icons = GetImage(kvp.Value);
                     calendarItem = calendar1.GetCalendarItem(date);
                     calendarItem.ApplyTemplate();
                     // Clearing first keeps icons from stacking when this runs again after a month
@@ -402,11 +401,11 @@ namespace BrainYogaJournal
 
         private void BeginReview_Click(object sender, RoutedEventArgs e)
         {
-            DateRangePicker sp;
-            sp = new DateRangePicker();
+            DateRangePicker dp;
+            dp = new DateRangePicker();
 
-            sp.Closing += new EventHandler<System.ComponentModel.CancelEventArgs>(dp_Closing);
-            sp.Show();
+            dp.Closing += new EventHandler<System.ComponentModel.CancelEventArgs>(dp_Closing);
+            dp.Show();
         }
 
         void dp_Closing(object sender, System.ComponentModel.CancelEventArgs e)
@@ -551,9 +550,6 @@ namespace BrainYogaJournal
 
                 animation = new DoubleAnimation();
                 sb = new Storyboard();
-
-                animation = new DoubleAnimation();
-                sb = new Storyboard();
                 animation.Duration = new Duration(TimeSpan.FromSeconds(2));
                 animation.From = 1;
                 animation.To = 0;
@@ -692,7 +688,7 @@ namespace BrainYogaJournal
   
                 // The waiting box is kept here so the completion handler can close it after the
                 // result is dismissed.
-                cb = cMsgBox;
+                checkingForUpdatesMessageBox = cMsgBox;
                 cMsgBox.Show();
             }
         }
@@ -727,16 +723,16 @@ namespace BrainYogaJournal
             cMsgBox.Closed += new EventHandler((object s, EventArgs ev) =>
             {
                 checkingforUpdates = false;
-                if (cb != null) {
-                    cb.Close();
-                    cb = null;
+                if (checkingForUpdatesMessageBox != null) {
+                    checkingForUpdatesMessageBox.Close();
+                    checkingForUpdatesMessageBox = null;
                     GC.Collect();
                 }
             });
             cMsgBox.Show();
         }
 
-        private CustomMessageBox cb;
+        private CustomMessageBox checkingForUpdatesMessageBox;
 
     }
 }
