@@ -122,13 +122,13 @@ namespace BrainYogaJournal
            
 
             StackPanel sp = new StackPanel();
-            GlassButton ATimeButton = new GlassButton();
+            GlassButton clockButton = new GlassButton();
             // Registered here so that clockButton_Click can find the session from the sender.
-            this.statisticalData.Add(ATimeButton, gp);
+            this.statisticalData.Add(clockButton, gp);
 
 
-            ToolTipService.SetToolTip(ATimeButton, Localization.AppStrings.ClockButtonToolTip);
-            ATimeButton.Style = Application.Current.Resources["SessionPickerButtonStyle"] as Style;
+            ToolTipService.SetToolTip(clockButton, Localization.AppStrings.ClockButtonToolTip);
+            clockButton.Style = Application.Current.Resources["SessionPickerButtonStyle"] as Style;
 
             Grid g = new Grid();
             Image off = new Image();
@@ -142,12 +142,12 @@ namespace BrainYogaJournal
             on.Source = new System.Windows.Media.Imaging.BitmapImage(new Uri("Images/Buttons/Button_Clock_On.png", UriKind.Relative));
             g.Children.Add(off);
             g.Children.Add(on);
-            ATimeButton.Content = g;
+            clockButton.Content = g;
 
 
-            InitializeButtonAnimationEvents(ATimeButton);
+            InitializeButtonAnimationEvents(clockButton);
 
-            ATimeButton.Click += new RoutedEventHandler(clockButton_Click);
+            clockButton.Click += new RoutedEventHandler(clockButton_Click);
             TextBlock sessionStartTime = new TextBlock();
             // ToLocalTime treats a DateTime of Unspecified kind as UTC.
             sessionStartTime.Text = Localization.AppStrings.sessionStartLabel + " " + gp.SessionStart.ToLocalTime().ToShortTimeString(); 
@@ -160,7 +160,7 @@ namespace BrainYogaJournal
             // while 90 s shows as "2".
             sessionLength.Text = Localization.AppStrings.sssionLengthLabel + " " + gp.SessionLength.TotalMinutes.ToString("F0") + " " + Localization.AppStrings.labelMinutesAbbreviated;
 
-            sp.Children.Add(ATimeButton);
+            sp.Children.Add(clockButton);
             sp.Children.Add(sessionStartTime);
             sp.Children.Add(sessionLength);
             return sp;
@@ -191,19 +191,18 @@ namespace BrainYogaJournal
             Int32 FourStarsAverage = 55;
             Int32 ThreeStarsAverage = 45;
             Int32 TwoStarsAverage = 30;
-            Single AdjustedAverage = 0;
-            AdjustedAverage = ((average * numPoints) + (AveragePrior * AveragePriorValue)) / (numPoints + AveragePrior);
-            Int32 s;
+            Single AdjustedAverage = ((average * numPoints) + (AveragePrior * AveragePriorValue)) / (numPoints + AveragePrior);
+            Int32 stars;
 
             // The comparisons are strict, so exactly 70 gives 4 stars and exactly 30 gives 1. The
             // result is always 1 to 5.
-            if (AdjustedAverage > FiveStarsAverage) s = 5;
-            else if (AdjustedAverage > FourStarsAverage) s = 4;
-            else if (AdjustedAverage > ThreeStarsAverage) s = 3;
-            else if (AdjustedAverage > TwoStarsAverage) s = 2;
-            else s = 1;
+            if (AdjustedAverage > FiveStarsAverage) stars = 5;
+            else if (AdjustedAverage > FourStarsAverage) stars = 4;
+            else if (AdjustedAverage > ThreeStarsAverage) stars = 3;
+            else if (AdjustedAverage > TwoStarsAverage) stars = 2;
+            else stars = 1;
 
-            return s;
+            return stars;
 
         }
 
@@ -297,15 +296,15 @@ namespace BrainYogaJournal
         private void meditationButton_Click(object sender, RoutedEventArgs e)
         {
             GlassButton eyeButton = (GlassButton)sender;
-            SessionProfile sj = new SessionProfile(this.sessionDictionary[eyeButton],EsenseType.Meditation);
-            sj.Show();
+            SessionProfile sessionProfile = new SessionProfile(this.sessionDictionary[eyeButton],EsenseType.Meditation);
+            sessionProfile.Show();
         }
 
         private void AttentionButton_Click(Object sender, RoutedEventArgs e)
         {
             GlassButton eyeButton = (GlassButton)sender;
-            SessionProfile sj = new SessionProfile(this.sessionDictionary[eyeButton],EsenseType.Attention);
-            sj.Show();
+            SessionProfile sessionProfile = new SessionProfile(this.sessionDictionary[eyeButton],EsenseType.Attention);
+            sessionProfile.Show();
         }
 
         private void OKButton_Click(object sender, RoutedEventArgs e)
