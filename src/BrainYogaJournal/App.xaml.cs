@@ -137,17 +137,17 @@ namespace BrainYogaJournal
             }
             catch (ListenFailedException)
             {
-                Grid w = new Grid();
+                Grid grid = new Grid();
                 // The root visual can be set only once, so the grid takes the splash screen's
                 // place in the container. The box waits for the grid to load, so it opens over a
                 // live visual tree.
-                w.Loaded += new RoutedEventHandler(w_Loaded);
-                controlContainer.SwitchControl(w);
+                grid.Loaded += new RoutedEventHandler(grid_Loaded);
+                controlContainer.SwitchControl(grid);
             }
 
         }
 
-        void w_Loaded(object sender, RoutedEventArgs e)
+        void grid_Loaded(object sender, RoutedEventArgs e)
         {
             CustomMessageBox cw = new CustomMessageBox();
             cw.Message = AppStrings.AlreadyRunning;
@@ -232,7 +232,6 @@ namespace BrainYogaJournal
         public void LoadProfileSettings()
         {
             string settingsTheme = "Theme1.xaml";
-            Guid currentUser = persistance.CurrentUser;
             // An empty Guid means no current user, so the default theme and the startup culture
             // stay.
             if (persistance.CurrentUser != Guid.Empty)

@@ -211,10 +211,10 @@ namespace BrainYogaJournal
                     {
                         LoadingGrid.Opacity = 1;
 
-                        w = new LoginWindow();
+                        loginWindow = new LoginWindow();
                         animatedImage.Visibility = System.Windows.Visibility.Collapsed;
-                        w.Closed += new EventHandler(w_Closed);
-                        w.Show();
+                        loginWindow.Closed += new EventHandler(loginWindow_Closed);
+                        loginWindow.Show();
                     }
                     else
                     {
@@ -235,17 +235,17 @@ namespace BrainYogaJournal
             }));
         }
 
-        private void w_Closed(object sender, EventArgs e)
+        private void loginWindow_Closed(object sender, EventArgs e)
         {
             // The dialog is reopened until a user is chosen and confirmed, so cancelling never
             // moves past the splash.
-            if (w.SelectedUserID != Guid.Empty && w.DialogResult == true)
+            if (loginWindow.SelectedUserID != Guid.Empty && loginWindow.DialogResult == true)
             {
-                LoadCalendar(w.SelectedUserID);
+                LoadCalendar(loginWindow.SelectedUserID);
             }
             else
             {
-                w.Show();
+                loginWindow.Show();
             }
         }
 
@@ -270,7 +270,7 @@ namespace BrainYogaJournal
                     // back under the message, so another user can be chosen.
                     if (rwcea.Error != null)
                     {
-                        w.Show();
+                        loginWindow.Show();
                         ShowLoadError(rwcea.Error);
                         return;
                     }
@@ -302,7 +302,7 @@ namespace BrainYogaJournal
             msg.Show();
         }
 
-        private LoginWindow w;
+        private LoginWindow loginWindow;
         /// <summary>
         /// The key must match the application resource name exactly as spelled.
         /// </summary>
