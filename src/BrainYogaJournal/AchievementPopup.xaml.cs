@@ -39,16 +39,16 @@ namespace BrainYogaJournal
             MouseRightButtonDown += (sender, args) => args.Handled = true;
         }
 
-        public AchievementPopup(MindsetJournalAchievements sa, bool showDesc)
+        public AchievementPopup(MindsetJournalAchievements achievement, bool showDesc)
         {
             InitializeComponent();
 
-            achievementText.Text = JournalAchievements.GetAchievementName(sa);
+            achievementText.Text = JournalAchievements.GetAchievementName(achievement);
 
             if (showDesc)
             {
                 achievementDec.Visibility = Visibility.Visible;
-                achievementDec.Text = JournalAchievements.GetAchievementDescription(sa);
+                achievementDec.Text = JournalAchievements.GetAchievementDescription(achievement);
             }
             // Journal achievements always get the application icon.
             SetIconApplicationTask();

@@ -23,9 +23,9 @@ namespace BrainYogaJournal
         /// <summary>
         /// Returns an empty string for any value outside the enum.
         /// </summary>
-        public static string GetAchievementDescription(MindsetJournalAchievements sda)
+        public static string GetAchievementDescription(MindsetJournalAchievements achievement)
         {
-            switch (sda)
+            switch (achievement)
             {
                 case MindsetJournalAchievements.SevenConsecutiveDays:
                     return Localization.JournalAchievementsLocalization.SevenConsecutiveDaysDescription;
@@ -41,9 +41,9 @@ namespace BrainYogaJournal
 
             return "";
         }
-        public static string GetAchievementName(MindsetJournalAchievements sda)
+        public static string GetAchievementName(MindsetJournalAchievements achievement)
         {
-            switch (sda)
+            switch (achievement)
             {
                 case MindsetJournalAchievements.SevenConsecutiveDays:
                     return Localization.JournalAchievementsLocalization.SevenConsecutiveDays;

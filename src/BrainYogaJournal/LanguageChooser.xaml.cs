@@ -28,10 +28,8 @@ namespace BrainYogaJournal
             string currentUserLanguage = persistance.GetUserLanguage(persistance.CurrentUser);
             string currentUserTheme = persistance.GetUserTheme(persistance.CurrentUser);
             this.Title = AppStrings.LanguageChooser + AssemblyHelper.GetAssemblyVersion(System.Reflection.Assembly.GetExecutingAssembly()).Replace("=", " ");
-            SupportedLanguages supportedLanguages = new SupportedLanguages();
-            SupportedThemes s=new SupportedThemes();
-            supportedLanguageList = ResourceHelper.GetRecourceStrings(supportedLanguages);
-            supportedThemes = ResourceHelper.GetRecourceStrings(s);
+            supportedLanguageList = ResourceHelper.GetRecourceStrings(new SupportedLanguages());
+            supportedThemes = ResourceHelper.GetRecourceStrings(new SupportedThemes());
             foreach (KeyValuePair<string, string> languageItem in supportedLanguageList)
             {
 

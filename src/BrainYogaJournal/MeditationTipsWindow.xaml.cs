@@ -28,8 +28,7 @@ namespace BrainYogaJournal
 
         public static List<KeyValuePair<string, string>> GetTips()
         {
-            var tips = new MeditationTips();
-            return ResourceHelper.GetRecourceStrings(tips).ToList<KeyValuePair<string,string>>();
+            return ResourceHelper.GetRecourceStrings(new MeditationTips()).ToList();
         }
 
         /// <summary>
