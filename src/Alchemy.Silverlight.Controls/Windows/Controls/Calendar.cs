@@ -266,10 +266,10 @@ namespace Alchemy.Windows.Controls
                 {
                     CalendarItem ci = new CalendarItem();
 
-                    Binding myb = new Binding("Foreground");
-                    myb.Mode = BindingMode.OneWay;
-                    myb.Source = this;
-                    ci.SetBinding(Control.ForegroundProperty, myb);
+                    Binding foreground = new Binding("Foreground");
+                    foreground.Mode = BindingMode.OneWay;
+                    foreground.Source = this;
+                    ci.SetBinding(Control.ForegroundProperty, foreground);
                     ci.MouseLeftButtonUp += new MouseButtonEventHandler(ci_MouseLeftButtonUp);
 
                     Binding border = new Binding("BorderBrush");
@@ -333,10 +333,10 @@ namespace Alchemy.Windows.Controls
                 // Sunday.
                 day.Text = TimeHelper.GetDayName(isAbbreviated, j);
                 day.ClearValue(TextBlock.ForegroundProperty);
-                Binding myb = new Binding("Foreground");
-                myb.Mode = BindingMode.OneWay;
-                myb.Source = this;
-                day.SetBinding(TextBlock.ForegroundProperty, myb);
+                Binding foreground = new Binding("Foreground");
+                foreground.Mode = BindingMode.OneWay;
+                foreground.Source = this;
+                day.SetBinding(TextBlock.ForegroundProperty, foreground);
                 
                 vbox.Child = day;
 
